@@ -5,7 +5,7 @@ namespace JRadarBrowser
     /// <summary>
     /// Klasa wiadomości związanych z załadowaniem nowej bitmapy do komponentu.
     /// </summary>
-    public class BitmapChangedEventArgs
+    public partial class BitmapChangedEventArgs
     {
         /// <summary>
         /// Names where the new bitmap came from.

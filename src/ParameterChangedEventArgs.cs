@@ -3,7 +3,7 @@ namespace JRadarBrowser
     /// <summary>
     /// Szczegóły zdarzenia zmiany parametru grupy komponentów
     /// </summary>
-    public class ParameterChangedEventArgs
+    public partial class ParameterChangedEventArgs
     {
         /// <summary>
         /// Read by the controller as the filter name passed to SetParameter.

@@ -5,20 +5,18 @@ namespace JRadarBrowser
     /// <summary>
     /// Klasa wiadomości przekazywanych za pomocą handlerów związanych z eventami zmiany wartości parametru.
     /// </summary>
-    public class ParameterChangedEventArgs
+    public partial class ParameterChangedEventArgs
     {
         /// <summary>
         /// Identifies which group's parameter changed and to what value.
         /// </summary>
         public string GroupName;
-        public string ParameterName;
-        public object NewValue;
     }
 
     /// <summary>
     /// Klasa wiadomości dostarczanych przez handler eventu wyzerowania parametrów.
     /// </summary>
-    public class ParametersResetEventArgs
+    public partial class ParametersResetEventArgs
     {
         /// <summary>
         /// Group whose parameters were reset to defaults.

@@ -224,7 +224,7 @@ namespace JRadarBrowser
     /// <summary>
     /// Szczegóły zdarzenia zresetowania parametrów komponentu
     /// </summary>
-    public class ParametersResetEventArgs
+    public partial class ParametersResetEventArgs
     {
         public string ComponentName;
         public Dictionary<string, object> Parameters;
@@ -233,7 +233,7 @@ namespace JRadarBrowser
     /// <summary>
     /// Szczegóły zdarzenia zmiany bitmapy komponentu
     /// </summary>
-    public class BitmapChangedEventArgs
+    public partial class BitmapChangedEventArgs
     {
         public string ComponentName;
         public Bitmap NewBitmap;
