@@ -89,9 +89,10 @@ namespace JRadarBrowser
                 members.Remove(component.Name);
             }
             members.Add(component.Name, component);
-            // The first member added becomes selected; a later add does not change an existing
-            // selection.
-            if (members.Count == 1 || selectedMember == null)
+            // A member added while nothing is selected (the first one, or one added after the
+            // selected member was removed) becomes selected; a later add does not change an
+            // existing selection.
+            if (members.Count == 1 || selectedMember == "")
             {
                 selectedMember = component.Name;
             }
