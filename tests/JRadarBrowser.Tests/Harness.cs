@@ -103,6 +103,21 @@ namespace JRadarBrowser.Tests
             return c;
         }
 
+        /// <summary>
+        /// A component that RegionLoader cuts from rect of origin in group into 200x200.
+        /// </summary>
+        public static PhotoComponent Region(string name, string origin, string group, Rectangle rect)
+        {
+            PhotoComponent c = new PhotoComponent(name, false);
+            c.Loader = "RegionLoader";
+            c.SetParameter("origin", origin);
+            c.SetParameter("originGroup", group);
+            c.SetParameter("originalRectangle", rect);
+            c.SetParameter("regionHeight", 200);
+            c.SetParameter("regionWidth", 200);
+            return c;
+        }
+
         public static int Argb(Bitmap bmp, int x, int y)
         {
             return bmp.GetPixel(x, y).ToArgb();
