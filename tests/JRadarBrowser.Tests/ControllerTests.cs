@@ -13,8 +13,7 @@ namespace JRadarBrowser.Tests
             PhotoComponentControler ctrl = Harness.Begin();
             TestView view = new TestView("prov-g");
             TestButton button = new TestButton();
-            PhotoComponentManipulatorLoader.LoadManipulators(ctrl, view);
-            PhotoComponentManipulatorLoader.LoadManipulators(ctrl, button);
+            Harness.Register(ctrl, view, button);
             PhotoComponent c = Harness.Photo("prov-c", Color.FromArgb(30, 30, 7));
 
             button.Provide(c, "prov-g");
@@ -89,10 +88,7 @@ namespace JRadarBrowser.Tests
             TestSelector selectB = new TestSelector("sel-g", "sel-b");
             TestParameter plus = new TestParameter("plus", "sel-g");
             TestButton button = new TestButton();
-            foreach (object o in new object[] { view, selectA, selectB, plus, button })
-            {
-                PhotoComponentManipulatorLoader.LoadManipulators(ctrl, o);
-            }
+            Harness.Register(ctrl, view, selectA, selectB, plus, button);
             PhotoComponent b = Harness.Photo("sel-b", Color.FromArgb(90, 90, 0));
             b.SetParameter("plus", 5);
             button.Provide(Harness.Photo("sel-a", Color.FromArgb(20, 20, 0)), "sel-g");
@@ -120,10 +116,7 @@ namespace JRadarBrowser.Tests
             TestView view = new TestView("par-g");
             TestParameter plus = new TestParameter("plus", "par-g");
             TestButton button = new TestButton();
-            foreach (object o in new object[] { view, plus, button })
-            {
-                PhotoComponentManipulatorLoader.LoadManipulators(ctrl, o);
-            }
+            Harness.Register(ctrl, view, plus, button);
             PhotoComponent c = Harness.Photo("par-c", Color.FromArgb(10, 10, 0));
             button.Provide(c, "par-g");
 
@@ -142,10 +135,7 @@ namespace JRadarBrowser.Tests
             TestView view = new TestView("cut-g");
             TestSelector selector = new TestSelector("cut-g", "cut-c");
             TestButton button = new TestButton();
-            foreach (object o in new object[] { view, selector, button })
-            {
-                PhotoComponentManipulatorLoader.LoadManipulators(ctrl, o);
-            }
+            Harness.Register(ctrl, view, selector, button);
             PhotoComponent c = Harness.Photo("cut-c", Color.FromArgb(5, 5, 5));
 
             ctrl.CutoffManipulators = true;

@@ -56,6 +56,17 @@ namespace JRadarBrowser.Tests
         }
 
         /// <summary>
+        /// Registers each manipulator with LoadManipulators.
+        /// </summary>
+        public static void Register(PhotoComponentControler ctrl, params object[] manipulators)
+        {
+            foreach (object o in manipulators)
+            {
+                PhotoComponentManipulatorLoader.LoadManipulators(ctrl, o);
+            }
+        }
+
+        /// <summary>
         /// Runs the worker's posts until done holds; fails after 10 s.
         /// </summary>
         public static void WaitFor(Func<bool> done)
