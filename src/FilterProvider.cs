@@ -15,7 +15,7 @@ namespace JRadarBrowser
     {
         /// <summary>
         /// Filters run in registration order, each taking the previous filter's output; a filter
-        /// registered while the worker is running can change the chain mid-job.
+        /// registered while the worker is running joins the chain from the next job.
         /// </summary>
         private static List<IGraphicalFilter> filters = new List<IGraphicalFilter>();
         private static BackgroundWorker worker = new BackgroundWorker();
@@ -42,12 +42,14 @@ namespace JRadarBrowser
         private static bool workerIdle = true;
 
         /// <summary>
-        /// Guards bitmaps, queue and deathRow between the UI thread and the worker thread.
+        /// Guards filters, bitmaps, queue and deathRow between the UI thread and the worker thread.
         /// </summary>
         private static Mutex queueMutex = new Mutex();
         private static Mutex executeMutex = new Mutex();
 
         private static bool doNotReportProgress = false;
+
+        private static Random stampGenerator = new Random();
 
         /// <summary>
         /// Właściwość określająca, czy wstrzymane jest wysyłanie informacji o rozpoczęciu i zakończeniu filtrowania w tle
@@ -75,7 +77,9 @@ namespace JRadarBrowser
         /// <param name="filter">Instancja klasy implementującej <see cref="IGraphicalFilter"/></param>
         public static void RegisterFilter(IGraphicalFilter filter)
         {
+            queueMutex.WaitOne();
             filters.Add(filter);
+            queueMutex.ReleaseMutex();
         }
 
         /// <summary>
@@ -140,6 +144,18 @@ namespace JRadarBrowser
 
         private static void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A filter that threw ended the run before the rest of the queue.
+            if (e.Error != null)
+                Logic.ExceptionLogger.Log(e.Error);
+
+            // Jobs queued after the worker last saw an empty queue, or left by an error, start a
+            // new run.
+            if (queue.Count != 0)
+            {
+                worker.RunWorkerAsync();
+                return;
+            }
+
             workerIdle = true;
 
             if (BackgroundFilteringFinished != null && !doNotReportProgress)
@@ -149,8 +165,7 @@ namespace JRadarBrowser
         private static void worker_DoWork(object sender, DoWorkEventArgs e)
         {
             // Count is read without the mutex; the loop ends only when the queue is seen empty,
-            // and a job added just after that starts no new run until RunWorkerCompleted resets
-            // workerIdle.
+            // and a job added just after that is started again by RunWorkerCompleted.
             while (queue.Count != 0)
             {
                 FilterJob job = new FilterJob();
@@ -161,7 +176,12 @@ namespace JRadarBrowser
                 // Takes whichever job the dictionary yields first; callers get no ordering
                 // guarantee.
                 Dictionary<string, FilterJob>.ValueCollection.Enumerator enumerator = queue.Values.GetEnumerator();
-                enumerator.MoveNext();
+                // The queue may have been emptied since Count was read.
+                if (!enumerator.MoveNext())
+                {
+                    queueMutex.ReleaseMutex();
+                    break;
+                }
 
                 job = enumerator.Current;
 
@@ -171,6 +191,7 @@ namespace JRadarBrowser
                 Bitmap bmp = bitmaps[job.caller].rawBitmap;
                 result.stamp = bitmaps[job.caller].stamp;
                 result.caller = job.caller;
+                IGraphicalFilter[] chain = filters.ToArray();
 
                 queueMutex.ReleaseMutex();
 
@@ -179,7 +200,7 @@ namespace JRadarBrowser
                 // bitmaps go to deathRow rather than being disposed.
                 bmp = (Bitmap)bmp.Clone(); //Making a fresh copy of clean Bitmap
 
-                foreach(IGraphicalFilter filter in filters)
+                foreach(IGraphicalFilter filter in chain)
                 {
                     // A filter with no entry in the parameters gets 0f as its value, so every
                     // registered filter runs on every job.
@@ -263,8 +284,8 @@ namespace JRadarBrowser
             FilterBitmap filterBitmap = new FilterBitmap();
             filterBitmap.caller = caller;
             // Random stamp lets worker_ProgressChanged tell results of an earlier registration
-            // under the same name from current ones.
-            filterBitmap.stamp = (new Random()).Next(int.MaxValue);
+            // under the same name from current ones; one generator, so quick registrations differ.
+            filterBitmap.stamp = stampGenerator.Next(int.MaxValue);
             // The provider keeps its own clone, so the caller may dispose or change the bitmap it
             // passed in.
             filterBitmap.rawBitmap = (Bitmap)bmp.Clone();
@@ -319,12 +340,14 @@ namespace JRadarBrowser
         private static void execute()
         {
             // Serialises disposal between the UI thread and the worker so no bitmap is disposed
-            // twice.
+            // twice, and holds queueMutex so no bitmap is retired while the list is emptied.
             executeMutex.WaitOne();
+            queueMutex.WaitOne();
             for (int i = 0; i < deathRow.Count; i++)
                 deathRow[i].Dispose();
 
             deathRow.Clear();
+            queueMutex.ReleaseMutex();
             executeMutex.ReleaseMutex();
         }
     }

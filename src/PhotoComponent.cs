@@ -204,11 +204,12 @@ namespace JRadarBrowser
                     readyBitmap.Dispose();
                     FilterProvider.UnregisterBitmap(name);
                 }
-                // Setting null marks the component unloaded, but the old references remain in the
-                // fields.
+                // Setting null marks the component unloaded and drops the disposed bitmaps.
                 if (value == null)
                 {
                     bitmapLoaded = false;
+                    rawBitmap = null;
+                    readyBitmap = null;
                     return;
                 }
                 bitmapLoaded = true;

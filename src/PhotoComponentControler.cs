@@ -102,14 +102,12 @@ namespace JRadarBrowser
         private void linkGroupControls(string name)
         {
             // Links the views, selectors and parameter controls of one group to that group's
-            // selected component.
-            if (cutoffManipulators) return;
+            // selected component; a group with nothing selected is left unlinked.
+            if (cutoffManipulators || componentGroups[name].GetSelectedComponent() == null) return;
             if (viewControls.ContainsKey(name))
             {
                 foreach (IPhotoComponentView v in viewControls[name])
                 {
-                    // Throws NullReferenceException if nothing is selected; the caller must make
-                    // sure a selected component exists.
                     Bitmap b = componentGroups[name].GetSelectedComponent().Bitmap;
                     v.ViewLoadBitmap(b);
                     v.Link();
@@ -140,8 +138,8 @@ namespace JRadarBrowser
             }
             if (parameterControls.ContainsKey(name))
             {
-                // Any exception from the parameter controls is swallowed, so later controls in the
-                // list may be left unlinked.
+                // An exception from a parameter control is logged, and later controls in the list
+                // are left unlinked.
                 try
                 {
                     foreach (IPhotoComponentParameter p in parameterControls[name])
@@ -160,8 +158,9 @@ namespace JRadarBrowser
                         p.Link();
                     }
                 }
-                catch
+                catch (Exception e)
                 {
+                    Logic.ExceptionLogger.Log(e);
                 }
             }
         }
@@ -272,10 +271,9 @@ namespace JRadarBrowser
                     // depend on an original that is already loaded.
                     foreach (PhotoComponent c in g.Members.Values)
                     {
-                        if ((!c.BitmapLoaded) && (c.PrimalComponent))
+                        // Like the pass below, this skips components that have no loader name.
+                        if ((!c.BitmapLoaded) && (c.PrimalComponent) && (c.Loader != null))
                         {
-                            // Throws ArgumentNullException if a primal component has a null
-                            // Loader.
                             if (!componentLoaders.ContainsKey(c.Loader))
                             {
                                 // A missing loader is reported and logged, and loading continues

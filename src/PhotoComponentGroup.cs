@@ -198,7 +198,7 @@ namespace JRadarBrowser
                 selectedMember = value;
                 if (!members.ContainsKey(value))
                 {
-                    members.Add(value, new PhotoComponent(value, false));
+                    AddMember(new PhotoComponent(value, false));
                 }
                 // Selected fires even when the same member is selected again.
                 if (ComponentSelected != null)

@@ -91,8 +91,11 @@ namespace JRadarBrowser.Logic
                         (int)component.Parameters["regionHeight"], (int)component.Parameters["regionWidth"]);
                 }
             }
-            catch
-            { }
+            catch (Exception e)
+            {
+                // A missing origin or a parameter of the wrong type leaves the bitmap as it was.
+                ExceptionLogger.Log(e);
+            }
         }
 
         /// <summary>

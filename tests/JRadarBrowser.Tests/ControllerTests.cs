@@ -21,6 +21,12 @@ namespace JRadarBrowser.Tests
             Assert.Same(c, ctrl.ComponentGroups["prov-g"].GetSelectedComponent());
             Assert.Same(c, ctrl.ComponentGroups["prov-c"].GetComponent("prov-c"));
             Assert.Equal(Color.FromArgb(30, 30, 7).ToArgb(), Harness.Argb(view.Shown, 4, 4));
+
+            c.RawBitmap = null;
+
+            Assert.False(c.BitmapLoaded);
+            Assert.Null(c.Bitmap);
+            Assert.Null(c.RawBitmap);
         }
 
         [Fact]
@@ -107,6 +113,11 @@ namespace JRadarBrowser.Tests
             Assert.True(selectA.SelectorSelected);
             Assert.False(selectB.SelectorSelected);
             Assert.Equal(0, plus.ParameterValue);
+
+            ctrl.SelectComponent("sel-g", "sel-new");
+            Harness.Filtered(() => ctrl.ComponentGroups["sel-g"].GetSelectedComponent().RawBitmap = Harness.Solid(8, 8, Color.FromArgb(70, 70, 0)));
+
+            Assert.Equal(Color.FromArgb(70, 70, 0).ToArgb(), Harness.Argb(view.Shown, 4, 4));
         }
 
         [Fact]

@@ -55,22 +55,22 @@ namespace JRadarBrowser.Tests
             c.SetParameter("area", new Rectangle(1, 2, 3, 4));
             button.Provide(c, "save-g");
             string path = Path.Combine(Path.GetTempPath(), "save-test.jrb");
-            RadarPhotoData data = new RadarPhotoData() { Filename = "save.jpg", Path = "/photos" };
+            RadarPhotoData data = new RadarPhotoData() { Filename = "zdjęcie.jpg", Path = "/photos" };
 
             new PhotoSaver().PhotoSave(path, data);
 
             GlobalModel model = ModelSerializer.Deserialize(path);
-            Assert.Equal("save.jpg", model.Data.Filename);
+            Assert.Equal("zdjęcie.jpg", model.Data.Filename);
             SerializableComponent saved = Assert.Single(model.ComponentModel.Components);
             Assert.Equal("save-c", saved.Name);
             Assert.Equal("ColorLoader", saved.Loader);
             Assert.Equal(c.Parameters, saved.Parameters.ToDictionary(p => p.Name, p => p.Value));
             Assert.Equal(new[] { "save-g", "save-c" }, model.ComponentModel.Groups.Select(g => g.Name));
-            Assert.Equal(new string(File.ReadAllBytes(path).Select(b => (char)b).ToArray()), PhotoSaver.PhotoSaveToString(data));
+            Assert.Equal(File.ReadAllText(path), PhotoSaver.PhotoSaveToString(data));
 
-            long logged = File.Exists("error.log") ? new FileInfo("error.log").Length : 0;
-            new PhotoSaver().PhotoSave(Path.Combine(Path.GetTempPath(), "no-such-folder", "save.jrb"), data);
-            Assert.True(new FileInfo("error.log").Length > logged);
+            string before = File.Exists("error.log") ? File.ReadAllText("error.log") : "";
+            Assert.Throws<DirectoryNotFoundException>(() => new PhotoSaver().PhotoSave(Path.Combine(Path.GetTempPath(), "no-such-folder", "save.jrb"), data));
+            Assert.Contains("System.IO.DirectoryNotFoundException", File.ReadAllText("error.log").Substring(before.Length));
         }
 
         [Fact]
@@ -92,6 +92,8 @@ namespace JRadarBrowser.Tests
             button.Provide(region, "open-region");
             button.Provide(region, "open-g");
             button.Provide(photo, "open-g");
+            // A primal component that the caller loads itself has no loader.
+            button.Provide(new PhotoComponent("open-own", true), "open-own");
             PhotoComponentManipulatorLoader.LoadManipulators(ctrl, view);
             string path = Path.Combine(Path.GetTempPath(), "open-test.jrb");
             new PhotoSaver().PhotoSave(path, new RadarPhotoData() { Filename = "open.jpg" });
@@ -106,6 +108,7 @@ namespace JRadarBrowser.Tests
             Assert.Equal("open-region", group.SelectedMember);
             Assert.Equal(Color.FromArgb(70, 70, 70).ToArgb(), Harness.Argb(group.GetComponent("open-region").RawBitmap, 100, 25));
             Assert.Equal(new Size(200, 50), view.Shown.Size);
+            Assert.False(ctrl.ComponentGroups["open-own"].GetComponent("open-own").BitmapLoaded);
 
             ctrl.LoadGroups(ModelSerializer.RecreateGroups(model.ComponentModel), true);
             int loads = view.Loads;

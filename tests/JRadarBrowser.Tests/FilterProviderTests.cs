@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Threading;
 using Xunit;
 
 namespace JRadarBrowser.Tests
@@ -37,6 +38,29 @@ namespace JRadarBrowser.Tests
             FilterProvider.FiltersApplied -= record;
 
             Assert.Equal(new[] { "fp-kept" }, callers);
+        }
+
+        [Fact]
+        public void RequestMadeWhileWorkerEndsIsStillFiltered()
+        {
+            Harness.Begin();
+            List<string> callers = new List<string>();
+            FilterProvider.FiltersAppliedEventHandler record = (s, r) => callers.Add(r.caller);
+            FilterProvider.RegisterBitmap("fp-first", Harness.Solid(2, 2, Color.Black));
+            FilterProvider.RegisterBitmap("fp-late", Harness.Solid(2, 2, Color.Black));
+            FilterProvider.FiltersApplied += record;
+            int pending = Harness.Pending;
+
+            Harness.Filtered(() =>
+            {
+                FilterProvider.ApplyFiltersAsync(new Dictionary<string, object>(), "fp-first");
+                // The worker has posted its result and its completion, and neither has run yet.
+                SpinWait.SpinUntil(() => Harness.Pending == pending + 2, 10000);
+                FilterProvider.ApplyFiltersAsync(new Dictionary<string, object>(), "fp-late");
+            });
+            FilterProvider.FiltersApplied -= record;
+
+            Assert.Equal(new[] { "fp-first", "fp-late" }, callers);
         }
 
         [Fact]

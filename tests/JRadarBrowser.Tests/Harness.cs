@@ -33,6 +33,14 @@ namespace JRadarBrowser.Tests
         public static ChannelFilter Copy = new ChannelFilter("copy");
         public static int Started, Finished, PostsRun;
 
+        /// <summary>
+        /// Posts not run yet.
+        /// </summary>
+        public static int Pending
+        {
+            get { return context.Posts.Count; }
+        }
+
         static Harness()
         {
             // Controls would otherwise install their own context over the queue.

@@ -33,11 +33,12 @@ namespace JRadarBrowser.Logic.Serialization
                 file = new StreamWriter(filename, false, System.Text.Encoding.UTF8);
                 ser.Serialize(file, model);
             }
-            catch
+            catch (Exception e)
             {
-                // Any failure is only logged with a general message, and the caller is not told
-                // that the save failed.
-                ExceptionLogger.Log(new Exception("Nieudany zapis pliku z danymi."));
+                // The failure is logged with its details and passed on, so the caller knows the
+                // save failed.
+                ExceptionLogger.Log(e);
+                throw;
             }
             finally
             {
@@ -60,17 +61,13 @@ namespace JRadarBrowser.Logic.Serialization
             {
                 memStr = new MemoryStream();
                 // The writer must be flushed before ToArray; bytes still held in its buffer are
-                // not in the stream yet.
-                strWrt = new StreamWriter(memStr, System.Text.Encoding.UTF8);
+                // not in the stream yet. No byte order mark, as the text is not a file.
+                strWrt = new StreamWriter(memStr, new UTF8Encoding(false));
 
                 ser.Serialize(strWrt, model);
                 bytes = memStr.ToArray();
 
-                chars = new char[bytes.Length];
-                // Each byte becomes one char, so non-ASCII UTF-8 text turns into several wrong
-                // characters.
-                for (int i = 0; i < bytes.Length; i++)
-                    chars[i] = (char)bytes[i];
+                chars = Encoding.UTF8.GetChars(bytes);
 
                 ret = new String(chars);
             }
@@ -107,12 +104,18 @@ namespace JRadarBrowser.Logic.Serialization
             settings.XmlResolver = null;
             XmlReader xmlReader = XmlReader.Create(reader, settings);
 
-            // Malformed XML throws InvalidOperationException to the caller, and the readers are
-            // then not closed.
-            GlobalModel model = (GlobalModel)deser.Deserialize(xmlReader);
-
-            xmlReader.Close();
-            reader.Close();
+            // Malformed XML throws InvalidOperationException to the caller; the readers are
+            // closed either way.
+            GlobalModel model;
+            try
+            {
+                model = (GlobalModel)deser.Deserialize(xmlReader);
+            }
+            finally
+            {
+                xmlReader.Close();
+                reader.Close();
+            }
 
             return model;
         }
