@@ -1,135 +1,159 @@
 using System;
-using System.Xml.Serialization;
+using System.Collections.Generic;
+using System.Text;
 using System.IO;
+using System.Xml;
+using System.Windows;
+using System.Xml.Serialization;
+using System.Linq;
+using System.Windows.Forms;
+using JRadarBrowser.Logic.Serialization;
 
 namespace JRadarBrowser.Logic.Serialization
 {
     /// <summary>
-    /// Klasa reprezentująca dane, jakie mają być serializowane w aktualnym pliku wyjściowym. Aktualną reprezentacją dostepną
-    /// w tej wersji repozytorium jest <see cref="SerializablePhotoComponentsModel"/>, jak również <see cref="RadarPhotoData"/>.
+    /// Statyczna klasa umożliwiająca zapis modelu do pliku XML lub tekstu, jego odczyt z pliku
+    /// oraz odtworzenie grup komponentów na podstawie zserializowanej reprezentacji.
     /// </summary>
-    public struct GlobalModel
+    public static class ModelSerializer
     {
         /// <summary>
-        /// Root object written to and read from XML; fields must stay public and serializable for
-        /// XmlSerializer.
+        /// Serializuje zadaną klasę do pliku wyjściowego.
         /// </summary>
-        public RadarPhotoData Data;
-        public SerializablePhotoComponentsModel ComponentModel;
-    }
+        /// <param name="model">Instancja klasy, którą chcemy zserializować. Zwykle <see cref="SerializablePhotoComponentsModel"/>.</param>
+        /// <param name="filename">Plik wyjściowy</param>
+        public static void Serialize(GlobalModel model, string filename)
+        {
+            XmlSerializer ser = new XmlSerializer(typeof(GlobalModel));
+            StreamWriter file = null;
 
-    /// <summary>
-    /// Values are kept as plain strings, so no format is checked when saved or loaded.
-    /// </summary>
-    public struct PersonalData
-    {
-        public string PlateNumber;
-        public string CarModel;
-        public string CarType;
-        public string Names;
-        public string LastName;
-        public string FatherName;
-        public string MotherName;
-        public string MotherMaidenName;
-        public string DateOfBirth;
-        public string PlaceOfBirth;
-        public string PESEL;
-        public string Address;
-        public string Country;
-        public string State1;
-        public string State2;
-        public string State3;
-        public string PostalCode;
-        public string Town;
-        public string Street;
-        public string House;
-        public string IdentityCard;
-        public string LicenceNr;
-        public string LicenceCat;
-        public string LicenceFormNr;
-        public string LicenceDate;
-        public string LicenceFirstDate;
-        public string LicenceIssuer;
-        public string MkTyp;
-        public string MkNumer;
-        public string MkData;
-        public string MkStawka;
-        public string PodstawaPrawna;
-        public string Komentarz;
-        public string MkRodzaj;
-        public string Status2;
-        public string UjawnienieData;
-        public string CarCountry;
-    }
+            try
+            {
+                // Overwrites an existing file and writes UTF-8.
+                file = new StreamWriter(filename, false, System.Text.Encoding.UTF8);
+                ser.Serialize(file, model);
+            }
+            catch (Exception e)
+            {
+                // The failure is logged with its details and passed on, so the caller knows the
+                // save failed.
+                ExceptionLogger.Log(e);
+                throw;
+            }
+            finally
+            {
+                if(file != null)
+                    file.Close();
+            }
+        }
 
-    /// <summary>
-    /// Measurement data read with the photo; most fields are strings without format checks, only
-    /// speeds, size and photo count are integers.
-    /// </summary>
-    public struct InternalData
-    {
-        public string Date;
-        public string Time;
-        public int Speed;
-        public int SpeedLimit;
-        public int SpeedLimitC;
-        public string Location;
-        public string Other1;
-        public string Other2;
-        public string Other3;
-        public string Format;
-        public int Width;
-        public int Height;
-        public string User;
-        public string User2;
-        public string CameraId;
-        public string SessionId;
-        public string Direction;
-        public string LocationGPS;
-        public string LocationCODE;
-        public string RecognizedPlate;
-        public string PhotoType;
-        public int PhotoCount;
-        public string Distance;
-        public string Time1;
-        public string Time2;
-        public string DeviceType;
-        public string FrameType;
-        public string FrameNumber;
-        public string ImageNumber;
-        public string Lane;
-        public string RecognizedCarModel;
-        public string RecognizedCarType;
-        public string FrameBPath;
-        public string CameraUser;
-        public string FilmPath;
-        public string FilmPath2;
-        public string RedTime;
-        public string CarType;
-        public string SpeedThresh;
-        public string SpeedThreshC;
-        public string Range;
-        public string TempEXT;
-        public string TempINT;
-        public string Voltage;
-        public string RadarID;
-        public string Legal;
-        public string Status;
-        public string Metadata;
-        public string SHA256;
-        public string SIGNATURE;
-    }
+        public static string SerializeToString(GlobalModel model)
+        {
+            XmlSerializer ser = new XmlSerializer(typeof(GlobalModel));
+            MemoryStream memStr = null;
+            StreamWriter strWrt = null;
+            byte[] bytes = null;
+            char[] chars = null;
 
-    /// <summary>
-    /// Filename and Path locate the photo; PassangerRect marks a region of it.
-    /// </summary>
-    public struct RadarPhotoData
-    {
-        public string Filename;
-        public string Path;
+            string ret = "";
 
-        public System.Drawing.Rectangle PassangerRect;
-        public InternalData Internal;
-        public PersonalData Personal;
+            try
+            {
+                memStr = new MemoryStream();
+                // The writer must be flushed before ToArray; bytes still held in its buffer are
+                // not in the stream yet. No byte order mark, as the text is not a file.
+                strWrt = new StreamWriter(memStr, new UTF8Encoding(false));
+
+                ser.Serialize(strWrt, model);
+                bytes = memStr.ToArray();
+
+                chars = Encoding.UTF8.GetChars(bytes);
+
+                ret = new String(chars);
+            }
+            catch (IOException)
+            {
+                // Only IOException is caught; other serialization errors reach the caller.
+                MessageBox.Show("Nieudany zapis pliku z danymi.");
+                ExceptionLogger.Log(new Exception("Nieudany zapis pliku z danymi."));
+            }
+            finally
+            {
+                if(strWrt != null)
+                    strWrt.Close();
+                if(memStr != null)
+                    memStr.Close();
+            }
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Deserializuje plik wejściowy do klasy.
+        /// </summary>
+        /// <param name="filename">Plik wejściowy do deserializacji</param>
+        /// <returns>Instancja zdeserializowanej klasy (<see cref="SerializablePhotoComponentsModel"/>)</returns>
+        public static GlobalModel Deserialize(string filename)
+        {
+            StreamReader reader = new StreamReader(filename);
+            XmlSerializer deser = new XmlSerializer(typeof(GlobalModel));
+
+            XmlReaderSettings settings = new XmlReaderSettings();
+            // DTDs are ignored and no external resources are resolved while reading.
+            settings.DtdProcessing = DtdProcessing.Ignore;
+            settings.XmlResolver = null;
+            XmlReader xmlReader = XmlReader.Create(reader, settings);
+
+            // Malformed XML throws InvalidOperationException to the caller; the readers are
+            // closed either way.
+            GlobalModel model;
+            try
+            {
+                model = (GlobalModel)deser.Deserialize(xmlReader);
+            }
+            finally
+            {
+                xmlReader.Close();
+                reader.Close();
+            }
+
+            return model;
+        }
+
+        /// <summary>
+        /// Builds groups from saved components and groups, matching members by component name.
+        /// </summary>
+        public static System.Collections.Generic.ICollection<PhotoComponentGroup> RecreateGroups(SerializablePhotoComponentsModel model)
+        {
+            Dictionary<string, PhotoComponent> components = new Dictionary<string, PhotoComponent>();
+            List<PhotoComponentGroup> groups = new List<PhotoComponentGroup>();
+
+            foreach (var component in model.Components)
+            {
+                PhotoComponent temp = component.RecreateComponent();
+
+                if(temp != null)
+                    components.Add(component.Name, temp);
+            }
+
+            foreach (var group in model.Groups)
+            {
+                PhotoComponentGroup tempGr = new PhotoComponentGroup(group.Name);
+
+                foreach (var memberName in group.Members)
+                {
+                    // Members whose component is missing or had no name are skipped without error.
+                    if(components.ContainsKey(memberName))
+                        tempGr.AddMember(components[memberName]);
+                }
+
+                // Restored as saved, even if that member was skipped above.
+                tempGr.SelectedMember = group.SelectedMember;
+
+                groups.Add(tempGr);
+            }
+
+            return groups;
+        }
     }
 }
