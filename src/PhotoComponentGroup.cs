@@ -63,8 +63,8 @@ namespace JRadarBrowser
         /// <param name="args">Szczegóły zdarzenia. Jeśli dotyczą innego komponentu niż wybrany, zdarzenie zostaje przechwycone i nie informuje delegatów</param>
         private void ParametersResetCallback(object sender, ParametersResetEventArgs args)
         {
-            // This handler follows the same filtering as BitmapChangedCallback; the shown code
-            // never subscribes it to anything.
+            // This handler follows the same filtering as BitmapChangedCallback; nothing
+            // subscribes it to anything.
             if (args.ComponentName != selectedMember) return;
             if (ParametersReset != null)
             {
